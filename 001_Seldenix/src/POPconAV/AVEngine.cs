@@ -90,7 +90,8 @@ namespace POPconAV
 			last_engine_date_read = DateTime.Now;
 
 			//------------------- look at the database files to find out what the last update was
-			ClamAV_DB_Version clamavdb = ClamAV_DB_Version.Read_from_local_DB("av");
+			// Full path: Mono's File.Exists does not map a relative path written with backslashes.
+			ClamAV_DB_Version clamavdb = ClamAV_DB_Version.Read_from_local_DB(Path.GetFullPath("av"));
 			DateTime jet_engine_date = clamavdb.MainDate;
 			if (clamavdb.DailyDate > jet_engine_date) jet_engine_date = clamavdb.DailyDate;
 			if (clamavdb.BytecodeDate > jet_engine_date) jet_engine_date = clamavdb.BytecodeDate;
