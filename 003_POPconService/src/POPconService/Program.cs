@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using Chilkat;
 using Newtonsoft.Json;
 using POPcon;
-using CAV;
 
 namespace POPconService
 {

@@ -1,0 +1,103 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.ServiceModel;
+using System.Threading;
+using POPconService;
+using Xunit;
+
+namespace POPcon.Tests
+{
+	/// <summary>
+	/// The service as its users start it: a copy of its build output in a folder of its own,
+	/// started with mono-service, talked to over its WCF endpoint, ended with SIGTERM.
+	/// </summary>
+	public class ServiceRun : IDisposable
+	{
+		public static readonly string TestDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+		static readonly string BuildDir = Path.GetFullPath(Path.Combine(TestDir, "../../../../../003_POPconService/src/POPconService/bin/Debug/net48"));
+		public readonly string Dir = Path.Combine(Path.GetTempPath(), "popcon-service-" + Guid.NewGuid().ToString("N"));
+		Process process;
+
+		static ServiceRun()
+		{
+			// the licence server the service's appSetting names: the always-refusing stand-in
+			LicenseServer.Program.Start("http://127.0.0.1:47110/");
+		}
+
+		/// <summary>Copies the service; a given configuration is written as its popcon.config.</summary>
+		public ServiceRun(POPconConfiguration config = null)
+		{
+			Directory.CreateDirectory(Dir);
+			foreach (string file in Directory.GetFiles(BuildDir)) File.Copy(file, Path.Combine(Dir, Path.GetFileName(file)));
+			if (config != null)
+			{
+				// SaveSettings writes beside the service assembly this test process loaded
+				config.SaveSettings();
+				File.Move(Path.Combine(TestDir, "popcon.config"), Path.Combine(Dir, "popcon.config"));
+			}
+		}
+
+		public string this[string file] { get { return Path.Combine(Dir, file); } }
+
+		public string Text(string file)
+		{
+			string path = this[file];
+			if (!File.Exists(path)) return "";
+			using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+			using (StreamReader reader = new StreamReader(fs)) return reader.ReadToEnd();
+		}
+
+		public string Log { get { return Text("POPconService.log"); } }
+
+		public ServiceRun Start()
+		{
+			ProcessStartInfo start = new ProcessStartInfo("mono-service", "--no-daemon -l:" + this["service.lock"] + " -d:" + Dir + " " + this["POPconService.exe"])
+			{
+				UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Dir
+			};
+			start.EnvironmentVariables["MONO_IOMAP"] = "all";
+			process = Process.Start(start);
+			process.OutputDataReceived += (s, e) => { };
+			process.ErrorDataReceived += (s, e) => { };
+			process.BeginOutputReadLine();
+			process.BeginErrorReadLine();
+			WaitFor(() => { try { return Client().getVersion() != ""; } catch { return false; } }, 60, "the WCF endpoint");
+			return this;
+		}
+
+		public static IWCFServiceP Client()
+		{
+			BasicHttpBinding binding = new BasicHttpBinding { MaxReceivedMessageSize = 67108864 };
+			binding.ReaderQuotas.MaxStringContentLength = 67108864;
+			binding.ReaderQuotas.MaxArrayLength = 67108864;
+			return new ChannelFactory<IWCFServiceP>(binding, new EndpointAddress("http://127.0.0.1:47100/POPconService")).CreateChannel();
+		}
+
+		public static void WaitFor(Func<bool> condition, int seconds, string what)
+		{
+			DateTime end = DateTime.Now.AddSeconds(seconds);
+			while (!condition())
+			{
+				Assert.True(DateTime.Now < end, "timed out waiting for " + what);
+				Thread.Sleep(250);
+			}
+		}
+
+		/// <summary>Ends the service the way the service manager does; true when it stopped in time.</summary>
+		public bool Stop()
+		{
+			if (process == null || process.HasExited) return true;
+			Process.Start("kill", "-TERM " + process.Id).WaitForExit();
+			bool stopped = process.WaitForExit(40000);
+			if (!stopped) process.Kill();
+			return stopped;
+		}
+
+		public void Dispose()
+		{
+			Stop();
+		}
+	}
+}
