@@ -1,18 +1,19 @@
 #!/usr/bin/env bash
 # Starts (or with "stop" ends) a private dovecot on 127.0.0.1: POP3 on 47310, IMAP on 47311,
-# one user "popcon" with password "secret" whose maildir is $BASE/mail/popcon.
+# users user1 to user8 with password "secret", each with the maildir $BASE/mail/<user>.
 set -euo pipefail
 BASE=${POPCON_TEST_SERVERS:-/tmp/popcon-test-servers}/dovecot
 if [ "${1:-start}" = stop ]; then
   [ -f "$BASE/dovecot.conf" ] && dovecot -c "$BASE/dovecot.conf" stop 2>/dev/null || true
   exit 0
 fi
-mkdir -p "$BASE/run" "$BASE/mail/popcon"/{new,cur,tmp}
+mkdir -p "$BASE/run"
+for u in user1 user2 user3 user4 user5 user6 user7 user8; do mkdir -p "$BASE/mail/$u"/{new,cur,tmp}; done
 # dovecot runs no login or mail process as root: as root, they run as Debian's dovecot users
 if [ "$(id -u)" = 0 ]; then me=dovecot; grp=dovecot; login=dovenull; else me=$(id -un); grp=$(id -gn); login=$me; fi
 chown -R "$me:$grp" "$BASE/mail"
 chmod -R a+rwX "$BASE/mail"
-echo "popcon:{PLAIN}secret:$(id -u "$me"):$(id -g "$me")::$BASE/mail/popcon" > "$BASE/users"
+for u in user1 user2 user3 user4 user5 user6 user7 user8; do echo "$u:{PLAIN}secret:$(id -u "$me"):$(id -g "$me")::$BASE/mail/$u"; done > "$BASE/users"
 cat > "$BASE/dovecot.conf" <<CONF
 protocols = pop3 imap
 listen = 127.0.0.1

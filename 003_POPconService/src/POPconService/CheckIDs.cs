@@ -97,8 +97,22 @@ namespace POPconService
             }
         }
 
+        /// <summary>
+        /// Entries are kept for Max_Age_Days after they were last seen; older ones are dropped.
+        /// </summary>
+        public const int Max_Age_Days = 30;
+
         public void remove_old_entries()
         {
+            lock_known_MessageIDs.EnterWriteLock();
+            try
+            {
+                IDs.RemoveAll(i => (DateTime.Now - i.last_seen).TotalDays > Max_Age_Days);
+            }
+            finally
+            {
+                lock_known_MessageIDs.ExitWriteLock();
+            }
         }
 
         public void Read_from_file()

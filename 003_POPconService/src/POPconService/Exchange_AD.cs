@@ -20,7 +20,8 @@ namespace POPconService
                 using (DirectorySearcher searcher = new DirectorySearcher(root))
                 {
                     string a = address.Replace("\\", "\\5c").Replace("*", "\\2a").Replace("(", "\\28").Replace(")", "\\29");
-                    searcher.Filter = "(&(|(mail=" + a + ")(proxyAddresses=smtp:" + a + "))(|(homeMDB=*)(objectClass=inetOrgPerson)))";
+                    // a mailbox is an object with a mailbox database (homeMDB); contacts have none
+                    searcher.Filter = "(&(|(mail=" + a + ")(proxyAddresses=smtp:" + a + "))(homeMDB=*))";
                     return searcher.FindOne() != null;
                 }
             }

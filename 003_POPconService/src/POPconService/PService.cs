@@ -1366,6 +1366,8 @@ namespace POPconService
                         // new1→new2, an address at old1 ends up at new2. The test is a plain
                         // substring, so a mapping also rewrites longer domains that begin with the
                         // old domain.
+                        // The addresses as known_MessageIDs checked them, for those the replacement changes.
+                        Dictionary<string, string> checked_address = new Dictionary<string, string>();
                         if (Config.Enable_DomainReplacement && Config.Exchanged_Domains.Count() > 0)
                         {
                             List<string> cur_rep = new List<string>();
@@ -1377,6 +1379,7 @@ namespace POPconService
                                     new_rcpt = new_rcpt.Replace("@" + dom.OldDomain.ToLower(), "@" + dom.NewDomain.ToLower());
                                 }
                                 cur_rep.Add(new_rcpt);
+                                checked_address[new_rcpt] = rcpt;
                             }
                             Recipient_Mailaddresses_from_Mail.Clear();
                             Recipient_Mailaddresses_from_Mail.AddRange(cur_rep);
@@ -1798,6 +1801,7 @@ namespace POPconService
                             {
                                 POPconLogWriter.debuglog("Message transfered ok");
                                 AtleastOneRcptSucceeded = true;
+                                known_MessageIDs.add(prepmail.Message_ID, checked_address.ContainsKey(cur_recipient_orig) ? checked_address[cur_recipient_orig] : cur_recipient_orig, prepmail.Subject);
                             }
                             already_sent.Add(cur_recipient);
                         }
@@ -2939,8 +2943,9 @@ namespace POPconService
                             writer.WriteLine(line);
                         }
                     }
-                    File.Delete(filename);
-                    File.Move(tempFile, filename);
+                    // The filled-in copy is imported; the template stays as it is for the next
+                    // notice.
+                    filename = tempFile;
                 }
                 catch (Exception ex)
                 {

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.Threading;
 using POPconService;
 using Xunit;
@@ -51,6 +52,20 @@ namespace POPcon.Tests
 
 		public string Log { get { return Text("POPconService.log"); } }
 
+		/// <summary>Drops a message into the pickup folder.</summary>
+		public void Pickup(string eml)
+		{
+			Directory.CreateDirectory(this["pickup"]);
+			File.WriteAllText(Path.Combine(this["pickup"], Guid.NewGuid().ToString("N") + ".eml"), eml);
+		}
+
+		/// <summary>The files of a folder below the service's one, "" for the folder itself.</summary>
+		public string[] Files(string folder)
+		{
+			string path = this[folder];
+			return Directory.Exists(path) ? Directory.GetFiles(path) : new string[0];
+		}
+
 		public ServiceRun Start()
 		{
 			ProcessStartInfo start = new ProcessStartInfo("mono-service", "--no-daemon -l:" + this["service.lock"] + " -d:" + Dir + " " + this["POPconService.exe"])
@@ -69,9 +84,11 @@ namespace POPcon.Tests
 
 		public static IWCFServiceP Client()
 		{
-			BasicHttpBinding binding = new BasicHttpBinding { MaxReceivedMessageSize = 67108864 };
-			binding.ReaderQuotas.MaxStringContentLength = 67108864;
-			binding.ReaderQuotas.MaxArrayLength = 67108864;
+			// the service's basicHttpBinding, without keep-alive: the service closes idle connections
+			TextMessageEncodingBindingElement encoding = new TextMessageEncodingBindingElement(MessageVersion.Soap11, System.Text.Encoding.UTF8);
+			encoding.ReaderQuotas.MaxStringContentLength = 67108864;
+			encoding.ReaderQuotas.MaxArrayLength = 67108864;
+			CustomBinding binding = new CustomBinding(encoding, new HttpTransportBindingElement { KeepAliveEnabled = false, MaxReceivedMessageSize = 67108864 });
 			return new ChannelFactory<IWCFServiceP>(binding, new EndpointAddress("http://127.0.0.1:47100/POPconService")).CreateChannel();
 		}
 
