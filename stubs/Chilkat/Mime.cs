@@ -51,6 +51,13 @@ namespace Chilkat
             }
         }
 
+        /// <summary>Sets a header of the entity, replacing one of the same name.</summary>
+        public void SetHeaderField(string name, string value)
+        {
+            entity.Headers[name] = value;
+            raw = new byte[0];
+        }
+
         public int NumParts { get { return (entity as Multipart)?.Count ?? 0; } }
 
         public Mime GetPart(int index)

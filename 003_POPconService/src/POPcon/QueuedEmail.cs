@@ -409,11 +409,24 @@ namespace POPcon
         }
 
         /// <summary>
-        /// Header changes are stored only in the side file. The mail file itself is left unchanged.
+        /// Header changes are stored in the side file; the mail file itself is left unchanged, and
+        /// Apply_Headers hands them on when the message is sent.
         /// </summary>
         public void Update_Header(string headername, string headercontent)
         {
             Set_Metadata(headername, headercontent);
+        }
+
+        /// <summary>
+        /// Hands the headers kept in the side file on to the message as it is sent.
+        /// </summary>
+        public void Apply_Headers(Mime mime)
+        {
+            Load_Metadata();
+            foreach (KeyValuePair<string, string> kvp in metadata)
+            {
+                mime.SetHeaderField(kvp.Key, kvp.Value);
+            }
         }
 
         /// <summary>
@@ -652,6 +665,7 @@ namespace POPcon
         public void Insert_Tag_in_Subject(string tag)
         {
             Subject = tag + Subject;
+            Update_Header("Subject", Subject);
         }
 
 

@@ -1242,6 +1242,7 @@ namespace POPconService
                         try
                         {
                             mime_to_send1.LoadMimeFile(cur_file);
+                            prepmail.Apply_Headers(mime_to_send1);
                         }
 #pragma warning disable CA1031 // Do not catch general exception types
                         catch

@@ -93,12 +93,15 @@ namespace POPcon.Tests.Service
 			TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
 			silent.Start();
 			int port = ((IPEndPoint)silent.LocalEndpoint).Port;
-			POPconConfiguration config = new POPconConfiguration { Max_Threads = 4 };
+			SmtpStandIn smtp = new SmtpStandIn();
+			POPconConfiguration config = new POPconConfiguration { Max_Threads = 4, SMTP_Server = "127.0.0.1", SMTP_Port = smtp.Port };
 			config.POP3_IMAP_Hosts = new[]
 			{
 				new cPOP3_IMAP_Properties { AccountID = "A1", Displayname = "First", Server = "127.0.0.1", Port = port, Timeout = 4 },
 				new cPOP3_IMAP_Properties { AccountID = "A2", Displayname = "Second", Server = "127.0.0.1", Port = port, Timeout = 4 }
 			};
+			// a rule that would redirect the message: rules are a PRO check
+			config.Rules = new[] { new cDisRule { Name = "R", DisRuleIFs = new[] { new cDisRuleIF { IF_Parameter = "ruled" } }, THEN_Parameter = "ruled@corp.test" } };
 			using (ServiceRun service = new ServiceRun(config))
 			{
 				service.Start();
@@ -114,18 +117,23 @@ namespace POPcon.Tests.Service
 			{
 				using (ServiceRun service = new ServiceRun(config))
 				{
+					service.Pickup(Servers.Eml("to@corp.test", "ruled"));
 					service.Start();
 					Assert.Contains("License check at startup failed.", service.Log);
 					Assert.Equal(Licensing.States.Expired, ServiceRun.Client().LoadConfig().License_State);
 					ServiceRun.WaitFor(() => service.Log.Contains("Checking account First.") && service.Log.Contains("Checking account Second."), 60, "both accounts");
 					Assert.DoesNotContain("--Starting thread B --", service.Text("internals.log"));
+					ServiceRun.WaitFor(() => smtp.Received.Count == 1, 30, "the delivery");
+					Assert.Single(smtp.To("to@corp.test"));
 				}
 			}
 			finally
 			{
 				silent.Stop();
+				smtp.Dispose();
 				using (RegistryKey trial = Registry.LocalMachine.CreateSubKey(key)) trial.SetValue("Trial_Start", trial_start);
 			}
 		}
+
 	}
 }
