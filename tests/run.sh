@@ -6,4 +6,5 @@ cd "$(dirname "$0")/.."
 dotnet build POPcon.sln -c Debug -nologo -v q
 mkdir -p tests/TestResults
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
-MONO_IOMAP=all mono "$runner" tests/POPcon.Tests/bin/Debug/net48/POPcon.Tests.dll -noshadow -xml tests/TestResults/results.xml
+# the admin window's tests need a display
+MONO_IOMAP=all xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/POPcon.Tests/bin/Debug/net48/POPcon.Tests.dll -noshadow -xml tests/TestResults/results.xml

@@ -32,12 +32,9 @@ namespace POPconAdmin
             this.tabPageAntivirus.Controls.Add(this.groupBox7);
             this.tabPageAntivirus.Controls.Add(this.label23);
             this.tabPageAntivirus.Controls.Add(this.cbAntivirusEnable);
-            this.errorProvider1.SetError(this.tabPageAntivirus, resources.GetString("tabPageAntivirus.Error"));
             this.helpProvider1.SetHelpKeyword(this.tabPageAntivirus, resources.GetString("tabPageAntivirus.HelpKeyword"));
             this.helpProvider1.SetHelpNavigator(this.tabPageAntivirus, ((HelpNavigator)(resources.GetObject("tabPageAntivirus.HelpNavigator"))));
             this.helpProvider1.SetHelpString(this.tabPageAntivirus, resources.GetString("tabPageAntivirus.HelpString"));
-            this.errorProvider1.SetIconAlignment(this.tabPageAntivirus, ((ErrorIconAlignment)(resources.GetObject("tabPageAntivirus.IconAlignment"))));
-            this.errorProvider1.SetIconPadding(this.tabPageAntivirus, ((int)(resources.GetObject("tabPageAntivirus.IconPadding"))));
             this.tabPageAntivirus.Name = "tabPageAntivirus";
             this.helpProvider1.SetShowHelp(this.tabPageAntivirus, ((bool)(resources.GetObject("tabPageAntivirus.ShowHelp"))));
             this.toolTip1.SetToolTip(this.tabPageAntivirus, resources.GetString("tabPageAntivirus.ToolTip"));
@@ -208,12 +205,9 @@ namespace POPconAdmin
             this.tabPageAntispam.Controls.Add(this.groupBox3);
             this.tabPageAntispam.Controls.Add(this.label9);
             this.tabPageAntispam.Controls.Add(this.cbAntispamEnable);
-            this.errorProvider1.SetError(this.tabPageAntispam, resources.GetString("tabPageAntispam.Error"));
             this.helpProvider1.SetHelpKeyword(this.tabPageAntispam, resources.GetString("tabPageAntispam.HelpKeyword"));
             this.helpProvider1.SetHelpNavigator(this.tabPageAntispam, ((HelpNavigator)(resources.GetObject("tabPageAntispam.HelpNavigator"))));
             this.helpProvider1.SetHelpString(this.tabPageAntispam, resources.GetString("tabPageAntispam.HelpString"));
-            this.errorProvider1.SetIconAlignment(this.tabPageAntispam, ((ErrorIconAlignment)(resources.GetObject("tabPageAntispam.IconAlignment"))));
-            this.errorProvider1.SetIconPadding(this.tabPageAntispam, ((int)(resources.GetObject("tabPageAntispam.IconPadding"))));
             this.tabPageAntispam.Name = "tabPageAntispam";
             this.helpProvider1.SetShowHelp(this.tabPageAntispam, ((bool)(resources.GetObject("tabPageAntispam.ShowHelp"))));
             this.toolTip1.SetToolTip(this.tabPageAntispam, resources.GetString("tabPageAntispam.ToolTip"));

@@ -173,12 +173,9 @@ namespace POPconAdmin
       this.tabPageExchange.Controls.Add(this.label4);
       this.tabPageExchange.Controls.Add(this.tbPostmaster);
       this.tabPageExchange.Controls.Add(this.label3);
-      this.errorProvider1.SetError(this.tabPageExchange, resources.GetString("tabPageExchange.Error"));
       this.helpProvider1.SetHelpKeyword(this.tabPageExchange, resources.GetString("tabPageExchange.HelpKeyword"));
       this.helpProvider1.SetHelpNavigator(this.tabPageExchange, ((System.Windows.Forms.HelpNavigator)(resources.GetObject("tabPageExchange.HelpNavigator"))));
       this.helpProvider1.SetHelpString(this.tabPageExchange, resources.GetString("tabPageExchange.HelpString"));
-      this.errorProvider1.SetIconAlignment(this.tabPageExchange, ((System.Windows.Forms.ErrorIconAlignment)(resources.GetObject("tabPageExchange.IconAlignment"))));
-      this.errorProvider1.SetIconPadding(this.tabPageExchange, ((int)(resources.GetObject("tabPageExchange.IconPadding"))));
       this.tabPageExchange.Name = "tabPageExchange";
       this.helpProvider1.SetShowHelp(this.tabPageExchange, ((bool)(resources.GetObject("tabPageExchange.ShowHelp"))));
       this.toolTip1.SetToolTip(this.tabPageExchange, resources.GetString("tabPageExchange.ToolTip"));
@@ -453,12 +450,9 @@ namespace POPconAdmin
       this.tabPageAccounts.Controls.Add(this.btnAddAccount);
       this.tabPageAccounts.Controls.Add(this.lbAccounts);
       this.tabPageAccounts.Controls.Add(this.label1);
-      this.errorProvider1.SetError(this.tabPageAccounts, resources.GetString("tabPageAccounts.Error"));
       this.helpProvider1.SetHelpKeyword(this.tabPageAccounts, resources.GetString("tabPageAccounts.HelpKeyword"));
       this.helpProvider1.SetHelpNavigator(this.tabPageAccounts, ((System.Windows.Forms.HelpNavigator)(resources.GetObject("tabPageAccounts.HelpNavigator"))));
       this.helpProvider1.SetHelpString(this.tabPageAccounts, resources.GetString("tabPageAccounts.HelpString"));
-      this.errorProvider1.SetIconAlignment(this.tabPageAccounts, ((System.Windows.Forms.ErrorIconAlignment)(resources.GetObject("tabPageAccounts.IconAlignment"))));
-      this.errorProvider1.SetIconPadding(this.tabPageAccounts, ((int)(resources.GetObject("tabPageAccounts.IconPadding"))));
       this.tabPageAccounts.Name = "tabPageAccounts";
       this.helpProvider1.SetShowHelp(this.tabPageAccounts, ((bool)(resources.GetObject("tabPageAccounts.ShowHelp"))));
       this.toolTip1.SetToolTip(this.tabPageAccounts, resources.GetString("tabPageAccounts.ToolTip"));

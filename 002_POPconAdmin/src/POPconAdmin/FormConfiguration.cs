@@ -573,12 +573,9 @@ namespace POPconAdmin
 			this.tabPageArchive.Controls.Add(this.rbArchiveAllinone);
 			this.tabPageArchive.Controls.Add(this.cbArchiveEnable);
 			this.tabPageArchive.Controls.Add(this.label27);
-			this.errorProvider1.SetError(this.tabPageArchive, resources.GetString("tabPageArchive.Error"));
 			this.helpProvider1.SetHelpKeyword(this.tabPageArchive, resources.GetString("tabPageArchive.HelpKeyword"));
 			this.helpProvider1.SetHelpNavigator(this.tabPageArchive, ((System.Windows.Forms.HelpNavigator)(resources.GetObject("tabPageArchive.HelpNavigator"))));
 			this.helpProvider1.SetHelpString(this.tabPageArchive, resources.GetString("tabPageArchive.HelpString"));
-			this.errorProvider1.SetIconAlignment(this.tabPageArchive, ((System.Windows.Forms.ErrorIconAlignment)(resources.GetObject("tabPageArchive.IconAlignment"))));
-			this.errorProvider1.SetIconPadding(this.tabPageArchive, ((int)(resources.GetObject("tabPageArchive.IconPadding"))));
 			this.tabPageArchive.Name = "tabPageArchive";
 			this.helpProvider1.SetShowHelp(this.tabPageArchive, ((bool)(resources.GetObject("tabPageArchive.ShowHelp"))));
 			this.toolTip1.SetToolTip(this.tabPageArchive, resources.GetString("tabPageArchive.ToolTip"));
@@ -756,12 +753,9 @@ namespace POPconAdmin
 			this.tabPageRules.Controls.Add(this.btnRulesAdd);
 			this.tabPageRules.Controls.Add(this.lbRules);
 			this.tabPageRules.Controls.Add(this.label26);
-			this.errorProvider1.SetError(this.tabPageRules, resources.GetString("tabPageRules.Error"));
 			this.helpProvider1.SetHelpKeyword(this.tabPageRules, resources.GetString("tabPageRules.HelpKeyword"));
 			this.helpProvider1.SetHelpNavigator(this.tabPageRules, ((System.Windows.Forms.HelpNavigator)(resources.GetObject("tabPageRules.HelpNavigator"))));
 			this.helpProvider1.SetHelpString(this.tabPageRules, resources.GetString("tabPageRules.HelpString"));
-			this.errorProvider1.SetIconAlignment(this.tabPageRules, ((System.Windows.Forms.ErrorIconAlignment)(resources.GetObject("tabPageRules.IconAlignment"))));
-			this.errorProvider1.SetIconPadding(this.tabPageRules, ((int)(resources.GetObject("tabPageRules.IconPadding"))));
 			this.tabPageRules.Name = "tabPageRules";
 			this.helpProvider1.SetShowHelp(this.tabPageRules, ((bool)(resources.GetObject("tabPageRules.ShowHelp"))));
 			this.toolTip1.SetToolTip(this.tabPageRules, resources.GetString("tabPageRules.ToolTip"));

@@ -65,12 +65,9 @@ namespace POPconAdmin
             this.tabPageGeneral.Controls.Add(this.groupBox2);
             this.tabPageGeneral.Controls.Add(this.groupBox1);
             this.tabPageGeneral.Controls.Add(this.label13);
-            this.errorProvider1.SetError(this.tabPageGeneral, resources.GetString("tabPageGeneral.Error"));
             this.helpProvider1.SetHelpKeyword(this.tabPageGeneral, resources.GetString("tabPageGeneral.HelpKeyword"));
             this.helpProvider1.SetHelpNavigator(this.tabPageGeneral, ((System.Windows.Forms.HelpNavigator)(resources.GetObject("tabPageGeneral.HelpNavigator"))));
             this.helpProvider1.SetHelpString(this.tabPageGeneral, resources.GetString("tabPageGeneral.HelpString"));
-            this.errorProvider1.SetIconAlignment(this.tabPageGeneral, ((System.Windows.Forms.ErrorIconAlignment)(resources.GetObject("tabPageGeneral.IconAlignment"))));
-            this.errorProvider1.SetIconPadding(this.tabPageGeneral, ((int)(resources.GetObject("tabPageGeneral.IconPadding"))));
             this.tabPageGeneral.Name = "tabPageGeneral";
             this.helpProvider1.SetShowHelp(this.tabPageGeneral, ((bool)(resources.GetObject("tabPageGeneral.ShowHelp"))));
             this.toolTip1.SetToolTip(this.tabPageGeneral, resources.GetString("tabPageGeneral.ToolTip"));
@@ -227,12 +224,9 @@ namespace POPconAdmin
             this.tabPageAdvanced.Controls.Add(this.cbRemoveReadReceiptRequests);
             this.tabPageAdvanced.Controls.Add(this.cbEnableEventlog);
             this.tabPageAdvanced.Controls.Add(this.label30);
-            this.errorProvider1.SetError(this.tabPageAdvanced, resources.GetString("tabPageAdvanced.Error"));
             this.helpProvider1.SetHelpKeyword(this.tabPageAdvanced, resources.GetString("tabPageAdvanced.HelpKeyword"));
             this.helpProvider1.SetHelpNavigator(this.tabPageAdvanced, ((System.Windows.Forms.HelpNavigator)(resources.GetObject("tabPageAdvanced.HelpNavigator"))));
             this.helpProvider1.SetHelpString(this.tabPageAdvanced, resources.GetString("tabPageAdvanced.HelpString"));
-            this.errorProvider1.SetIconAlignment(this.tabPageAdvanced, ((System.Windows.Forms.ErrorIconAlignment)(resources.GetObject("tabPageAdvanced.IconAlignment"))));
-            this.errorProvider1.SetIconPadding(this.tabPageAdvanced, ((int)(resources.GetObject("tabPageAdvanced.IconPadding"))));
             this.tabPageAdvanced.Name = "tabPageAdvanced";
             this.helpProvider1.SetShowHelp(this.tabPageAdvanced, ((bool)(resources.GetObject("tabPageAdvanced.ShowHelp"))));
             this.toolTip1.SetToolTip(this.tabPageAdvanced, resources.GetString("tabPageAdvanced.ToolTip"));
@@ -425,12 +419,9 @@ namespace POPconAdmin
             this.tabAlerts.Controls.Add(this.label16);
             this.tabAlerts.Controls.Add(this.label15);
             this.tabAlerts.Controls.Add(this.label14);
-            this.errorProvider1.SetError(this.tabAlerts, resources.GetString("tabAlerts.Error"));
             this.helpProvider1.SetHelpKeyword(this.tabAlerts, resources.GetString("tabAlerts.HelpKeyword"));
             this.helpProvider1.SetHelpNavigator(this.tabAlerts, ((System.Windows.Forms.HelpNavigator)(resources.GetObject("tabAlerts.HelpNavigator"))));
             this.helpProvider1.SetHelpString(this.tabAlerts, resources.GetString("tabAlerts.HelpString"));
-            this.errorProvider1.SetIconAlignment(this.tabAlerts, ((System.Windows.Forms.ErrorIconAlignment)(resources.GetObject("tabAlerts.IconAlignment"))));
-            this.errorProvider1.SetIconPadding(this.tabAlerts, ((int)(resources.GetObject("tabAlerts.IconPadding"))));
             this.tabAlerts.Name = "tabAlerts";
             this.helpProvider1.SetShowHelp(this.tabAlerts, ((bool)(resources.GetObject("tabAlerts.ShowHelp"))));
             this.toolTip1.SetToolTip(this.tabAlerts, resources.GetString("tabAlerts.ToolTip"));

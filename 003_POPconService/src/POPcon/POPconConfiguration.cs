@@ -62,6 +62,26 @@ namespace POPcon
         public string AD_LDAP_Path = "";
         public bool NotifyOnLicenseExpired = false;
         public string LicenseNotificationEmail = "";
+        // Settings the admin window shows that the service keeps without acting on them.
+        public int SMTP_Timeout = 90;
+        public bool SMTP_UseCertificate = false;
+        public bool inform_postmaster_spam = false;
+        public bool inform_postmaster_unknown = false;
+        public string External_IP = SIP_DEFAULT;
+        public bool Remove_ReadReceiptRequests = false;
+        public bool Remove_Sensitivity = false;
+        public bool Enable_Eventlog = false;
+        public string Alert_Email = "";
+        public bool Alert_POP3_offline = false;
+        public int Alert_POP3_offline_minutes = 60;
+        public bool Alert_POP3_error = false;
+        public int Alert_POP3_error_count = 3;
+        public bool Alert_Exchange_offline = false;
+        public int Alert_Exchange_offline_minutes = 60;
+        public bool Alert_Exchange_error = false;
+        public int Alert_Exchange_error_count = 3;
+        public bool Alert_Service_offline = false;
+        public bool Alert_Postmaster_too = false;
         /// <summary>See POPconLogWriter: 1 one log a day, else one file of Max_Logfile_Length lines.</summary>
         public int Logfileoption = 0;
         public int Max_Logfile_Length = 10000;

@@ -23,6 +23,9 @@ namespace POPcon.Tests
 
 		static ServiceRun()
 		{
+			// each run is a new service process on the same port: pooled connections to an ended
+			// one must not be reused
+			System.Net.ServicePointManager.MaxServicePointIdleTime = 1000;
 			// the licence server the service's appSetting names: the always-refusing stand-in
 			LicenseServer.Program.Start("http://127.0.0.1:47110/");
 		}
