@@ -78,6 +78,23 @@ namespace Chilkat
             }
         }
 
+        /// <summary>Connects to the SMTP server (greeting, EHLO, STARTTLS as set); the connection is kept.</summary>
+        public bool VerifySmtpConnection()
+        {
+            LastErrorText = "";
+            try
+            {
+                if (smtp == null || !smtp.IsConnected)
+                    ConnectSmtp();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                LastErrorText = ex.Message;
+                return false;
+            }
+        }
+
         public bool CloseSmtpConnection()
         {
             try

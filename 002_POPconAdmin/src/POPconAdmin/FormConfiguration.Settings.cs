@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.ServiceModel.Channels;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using POPconAdmin.POPconServiceReference;
@@ -28,6 +29,11 @@ namespace POPconAdmin
 			try
 			{
 				client = new WCFServicePClient();
+				// One connection a call, so that a restart of the service leaves no stale connection
+				// behind that the next call would fail on.
+				BindingElementCollection elements = client.Endpoint.Binding.CreateBindingElements();
+				elements.Find<HttpTransportBindingElement>().KeepAliveEnabled = false;
+				client.Endpoint.Binding = new CustomBinding(elements);
 				config = client.LoadConfig();
 			}
 			catch (Exception ex)
@@ -71,6 +77,7 @@ namespace POPconAdmin
 			cbAntispamEnable.Checked = config.Enable_Antispam;
 			lbAntispamBlacklists.Items.Clear();
 			lbAntispamBlacklists.Items.AddRange(config.Spamservers);
+			lbAntispamBlacklists_SelectedIndexChanged(lbAntispamBlacklists, EventArgs.Empty);
 			Show_Own_Lists();
 			rbAntispamAction1.Checked = config.Antispam_Mode == 1;
 			rbAntispamAction2.Checked = config.Antispam_Mode == 0;
@@ -128,12 +135,16 @@ namespace POPconAdmin
 		{
 			lbAccounts.Items.Clear();
 			lbAccounts.Items.AddRange(config.POP3_IMAP_Hosts);
+			lbAccounts_SelectedIndexChanged(lbAccounts, EventArgs.Empty);
 		}
 
 		void Show_Rules()
 		{
+			// shown in the order they apply in, which Up and Down change
+			lbRules.Sorted = false;
 			lbRules.Items.Clear();
 			lbRules.Items.AddRange(config.Rules);
+			lbRules_SelectedIndexChanged(lbRules, EventArgs.Empty);
 		}
 
 		/// <summary>Each own-list label shows what its list holds.</summary>
@@ -304,7 +315,14 @@ namespace POPconAdmin
 		private void FormConfiguration_FormClosing(object sender, FormClosingEventArgs e)
 		{
 			timerAVstate.Enabled = false;
-			if (client != null) client.Abort();
+			try
+			{
+				client?.Close();
+			}
+			catch (Exception)
+			{
+				client.Abort();
+			}
 			client = null;
 		}
 

@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
@@ -23,9 +25,6 @@ namespace POPcon.Tests
 
 		static ServiceRun()
 		{
-			// each run is a new service process on the same port: pooled connections to an ended
-			// one must not be reused
-			System.Net.ServicePointManager.MaxServicePointIdleTime = 1000;
 			// the licence server the service's appSetting names: the always-refusing stand-in
 			LicenseServer.Program.Start("http://127.0.0.1:47110/");
 		}
@@ -71,6 +70,10 @@ namespace POPcon.Tests
 
 		public ServiceRun Start()
 		{
+			// the endpoint's port must be free, or the client would talk to another service
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 47100);
+			probe.Start();
+			probe.Stop();
 			ProcessStartInfo start = new ProcessStartInfo("mono-service", "--no-daemon -l:" + this["service.lock"] + " -d:" + Dir + " " + this["POPconService.exe"])
 			{
 				UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Dir

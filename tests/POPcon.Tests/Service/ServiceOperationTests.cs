@@ -41,7 +41,7 @@ namespace POPcon.Tests.Service
 				Assert.Equal("second", client.getMessage_already_downloaded("ACC1", 1).subject);
 				Assert.Null(client.getMessage_already_downloaded("ACC1", 2));
 				client.redownload_Message_already_downloaded("ACC1", "U2");
-				Assert.Matches("<UID>U2</UID>(.|\\s)*<redownload>true</redownload>", service.Text("uids_ACC1.dat"));
+				Assert.Matches("(?s)<UID>U2</UID>.*?<redownload>true</redownload>", service.Text("uids_ACC1.dat"));
 
 				// the account is due once at the start; Trigger and TriggerAll make it due again at once
 				ServiceRun.WaitFor(() => Count(service.Log, "Checking account Closed.") == 1, 60, "the first run");
