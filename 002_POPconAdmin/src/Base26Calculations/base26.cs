@@ -103,7 +103,7 @@ namespace Base26Calculations
                     local_result = ch + local_result;
                 }
                 // With two digits of at most 25 plus carry, the carry is at most 1, so it adds a
-                // leading "B". For example "Z"+"B" gives "BB", that is 25+1=26.
+                // leading "B". For example "Z"+"B" gives "BA", that is 25+1=26.
                 if (carry > 0)
                 {
                     char ch = (char)('A' + (UInt16)carry);

@@ -270,9 +270,11 @@ namespace Base26Calculations
                 return (!first.sign_negative && second.sign_negative);
             }
 
+            // With both values negative, the smaller magnitude is the greater value.
+            if (first.sign_negative && second.sign_negative)
+                return new Base26(second.value) > new Base26(first.value);
+
             // Comparison goes by length first, which relies on leading A's having been stripped.
-            // With both values negative, the magnitudes are still compared as if positive, so -B >
-            // -Z is false.
             if (first.value.Length > second.value.Length)
                 return (true);
             else if (first.value.Length < second.value.Length)
