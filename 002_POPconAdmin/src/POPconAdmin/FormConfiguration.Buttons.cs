@@ -119,14 +119,20 @@ namespace POPconAdmin
 			Show_Accounts_and_Select(account);
 		}
 
-		private void btnEditAccount_Click(object sender, EventArgs e)
+		/// <summary>Edits a copy of the one selected account in one category; OK puts it in its place.</summary>
+		void Edit_Selected_Account(string title, string category, Func<cPOP3_IMAP_Properties, string> check)
 		{
 			if (lbAccounts.SelectedItems.Count != 1) return;
 			int index = Array.IndexOf(config.POP3_IMAP_Hosts, lbAccounts.SelectedItem);
 			cPOP3_IMAP_Properties account = Clone(config.POP3_IMAP_Hosts[index]);
-			if (!Edit("Account " + account.Displayname, account, "Account", () => Check_Account(account))) return;
+			if (!Edit(title + account.Displayname, account, category, () => check(account))) return;
 			config.POP3_IMAP_Hosts[index] = account;
 			Show_Accounts_and_Select(account);
+		}
+
+		private void btnEditAccount_Click(object sender, EventArgs e)
+		{
+			Edit_Selected_Account("Account ", "Account", Check_Account);
 		}
 
 		private void lbAccounts_DoubleClick(object sender, EventArgs e)
@@ -166,12 +172,7 @@ namespace POPconAdmin
 
 		private void btnSchedule_Click(object sender, EventArgs e)
 		{
-			if (lbAccounts.SelectedItems.Count != 1) return;
-			int index = Array.IndexOf(config.POP3_IMAP_Hosts, lbAccounts.SelectedItem);
-			cPOP3_IMAP_Properties account = Clone(config.POP3_IMAP_Hosts[index]);
-			if (!Edit("Schedule of " + account.Displayname, account, "Schedule", () => account.Schedule_secs > 0 ? null : "Schedule_secs: " + ValidationStrings.strCanNotBeZero)) return;
-			config.POP3_IMAP_Hosts[index] = account;
-			Show_Accounts_and_Select(account);
+			Edit_Selected_Account("Schedule of ", "Schedule", account => account.Schedule_secs > 0 ? null : "Schedule_secs: " + ValidationStrings.strCanNotBeZero);
 		}
 
 		/// <summary>The messages the service has already downloaded for the account; Redownload fetches the checked ones again.</summary>
